@@ -25,7 +25,7 @@ namespace Custom.Configuration
 
 				// If it starts with file:/// then strip it off
 				if (file.StartsWith("file:///"))
-					file = file.Substring(8);
+					file = new Uri(file).LocalPath;
 
 				// Root it off on the configuration file's name
 				string config_file = file + ".config";
