@@ -62,7 +62,7 @@ public class OziIndexTrackCreator{
 				printSegment(file, point, type);
 				type=0;
 			}
-			printSegment(file,((string[])segment[0]),0);
+			if (segment.Count > 0) printSegment(file,((string[])segment[0]),0);
 		}
 	}
 	static void printSegment(TextWriter file, string[] point, int type) {
