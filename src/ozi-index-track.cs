@@ -11,7 +11,7 @@ class HelpForm : Form {
 		Text = "ozi-index-track";
 		textBox1 = new TextBox();
 		textBox1.Multiline = true;
-		textBox1.Size = base.ClientSize;
+		textBox1.Size = ClientSize;
 		textBox1.AcceptsReturn = true;
 		textBox1.ReadOnly = true;
 		textBox1.ScrollBars = ScrollBars.Vertical;
@@ -62,7 +62,7 @@ public class OziIndexTrackCreator{
 				printSegment(file, point, type);
 				type=0;
 			}
-			if (segment.Count > 0) printSegment(file,((string[])segment[0]),0);
+			if (segment.Count > 0) printSegment(file,(string[])segment[0],0);
 		}
 	}
 	static void printSegment(TextWriter file, string[] point, int type) {

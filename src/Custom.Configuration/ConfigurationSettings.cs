@@ -41,7 +41,7 @@ namespace Custom.Configuration
 				} catch (FileNotFoundException) {
 					return settings;
 				}
-				foreach (XmlNode section in doc.GetElementsByTagName(ConfigurationSettings.sectionTag)) {
+				foreach (XmlNode section in doc.GetElementsByTagName(sectionTag)) {
 					foreach (XmlNode node in section.ChildNodes) { 
 						if (node.NodeType != XmlNodeType.Element)
 							continue;
