@@ -59,13 +59,13 @@ public class OziIndexTrackCreator{
 		foreach(ArrayList segment in regionList) {
 			int type=1;
 			foreach(string[] point in segment){
-				printSegment(file, point, type);
+				printPoint(file, point, type);
 				type=0;
 			}
-			if (segment.Count > 0) printSegment(file,(string[])segment[0],0);
+			if (segment.Count > 0) printPoint(file,(string[])segment[0],0);
 		}
 	}
-	static void printSegment(TextWriter file, string[] point, int type) {
+	static void printPoint(TextWriter file, string[] point, int type) {
 		file.WriteLine("{0},{1},{2},-777",point[1],point[0],type);
 	}
 	public static void printHelp() {
